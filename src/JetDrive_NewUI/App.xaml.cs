@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace JetDrive_NewUI
+{
+    public partial class App : Application
+    {
+    }
+}
