@@ -13,6 +13,11 @@ namespace JetDriveToolbox
         public delegate void BtnOneCallback();
         public delegate void BtnTwoCallback();
 
+        /// <summary>
+        /// The dialog types in OpenDialog's order: 0 success, 1 fail, 2 information, 3 warning.
+        /// </summary>
+        public enum CntType { Acknowledge, Error, Confirm, Exclamation }
+
         private MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
         public BtnOneCallback btnOneCB = () => { return; };
         public BtnTwoCallback btnTwoCB = () => { return; };
