@@ -192,7 +192,8 @@ namespace JetDriveToolbox
                     if (curLocked)
                     {
                         ToggleAllButtons(false);
-                        dialog.OpenDialog((int)TsDialog.CntType.Exclamation, Common.GetTranslate("jdg_unlock_request"), "", null, null, "", "", true);
+                        dialog.OpenDialog((int)TsDialog.CntType.Exclamation, Common.GetTranslate("jdg_unlock_request"), "",
+                            () => new Unlock().OpenDialog(deviceInfo.driveLetter), null, "", "", true);
                         CapacityElem.Text = Common.GetTranslate("jdg_is_locked");
                         FormatElem.Visibility = Visibility.Collapsed;
                     }
