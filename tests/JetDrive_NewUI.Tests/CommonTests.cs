@@ -30,6 +30,7 @@ namespace JetDrive_NewUI.Tests
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Assert.Equal("0 B", Common.FormatBytes(0));
             Assert.Equal("1023 B", Common.FormatBytes(1023));
+            Assert.Equal("1 KB", Common.FormatBytes(1024));
             Assert.Equal("1.5 KB", Common.FormatBytes(1536));
             Assert.Equal("1024 TB", Common.FormatBytes(1L << 50));
         }
