@@ -36,10 +36,7 @@ namespace JetDriveToolbox
 
         private void FunctionListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (FunctionListView.SelectedIndex == 0)
-            {
-                new Format().Initialize();
-            }
+            new Format().Initialize();
         }
 
         private void AboutButton_Click(object sender, RoutedEventArgs e)
