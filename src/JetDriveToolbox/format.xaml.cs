@@ -92,19 +92,19 @@ namespace JetDriveToolbox
         }
 
         /// <summary>
-        /// async void: callers cannot await the scan, so overlapping calls can each clear and
-        /// refill allJDGs while another is still running.
+        /// async void: callers cannot await the scan, so overlapping calls can run at once; each
+        /// fills its own list, and allJDGs is replaced by it only on the UI thread.
         /// </summary>
         private async void InitialSettings()
         {
             ProgBar.Visibility = Visibility.Visible;
             SetButtonEnabled(false);
+            List<FormatDeviceInfo> foundJDGs = new List<FormatDeviceInfo>();
             await Task.Factory.StartNew(
                 () =>
                 {
                     // The list is rebuilt from scratch on every call; UpdateUI relies on its count
                     // being exactly the set of matching drives.
-                    allJDGs.Clear();
                     DriveInfo[] di = DriveInfo.GetDrives();
                     foreach (DriveInfo d in di)
                     {
@@ -145,7 +145,7 @@ namespace JetDriveToolbox
                                             fileSys = d.DriveFormat;
                                         }
                                         catch { deviceName = Common.GetTranslate("unknown_dev_name"); }
-                                        allJDGs.Add(
+                                        foundJDGs.Add(
                                         new FormatDeviceInfo()
                                         {
                                             driveLetter = string.Format("{0}:", curDrive),
@@ -157,12 +157,14 @@ namespace JetDriveToolbox
                                         });
                                     }
                                 }
+                                Marshal.FreeHGlobal(pChipName);
                             }
                             catch { }
                         }
                     }
                 }, TaskCreationOptions.LongRunning | TaskCreationOptions.PreferFairness);
             // Runs back on the UI thread after the await, so it can touch controls.
+            allJDGs = foundJDGs;
             UpdateUI();
         }
 
@@ -232,21 +234,30 @@ namespace JetDriveToolbox
 
         private void ToggleAllButtons(Boolean isEnabled)
         {
-            // Only the disabled look is applied here; enabling restores the button but leaves the
-            // radio buttons, label box and dock styled as set earlier.
+            // The radio buttons and label box follow isEnabled; disabling also greys them and the
+            // dock, and enabling returns them to the look format.xaml gives them.
+            exFAT.Focusable = isEnabled;
+            exFAT.IsHitTestVisible = isEnabled;
+            FAT32.Focusable = isEnabled;
+            FAT32.IsHitTestVisible = isEnabled;
+            DriveLabel.IsReadOnly = !isEnabled;
             if (!isEnabled)
             {
-                exFAT.Focusable = isEnabled;
-                exFAT.IsHitTestVisible = isEnabled;
                 exFAT.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF8E8E93"));
                 exFAT.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF8E8E93"));
-                FAT32.Focusable = isEnabled;
-                FAT32.IsHitTestVisible = isEnabled;
                 FAT32.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF8E8E93"));
                 FAT32.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF8E8E93"));
-                DriveLabel.IsReadOnly = !isEnabled;
                 DriveLabel.Style = (Style)FindResource("TsDisableTextBox");
                 FormatDock.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFEFEFF4"));
+            }
+            else
+            {
+                exFAT.ClearValue(ForegroundProperty);
+                exFAT.ClearValue(BackgroundProperty);
+                FAT32.ClearValue(ForegroundProperty);
+                FAT32.ClearValue(BackgroundProperty);
+                DriveLabel.ClearValue(StyleProperty);
+                FormatDock.ClearValue(Panel.BackgroundProperty);
             }
             SetButtonEnabled(isEnabled);
         }
@@ -271,11 +282,12 @@ namespace JetDriveToolbox
                     string label = DriveLabel.Text;
                     // Anything other than exFAT checked, including neither, formats as FAT32.
                     string format = (bool)exFAT.IsChecked ? "exFAT" : "FAT32";
-                    // Safe only while allJDGs still holds the one drive UpdateUI found; a rescan
-                    // in between could empty it.
-                    string driveInfo = allJDGs[0].driveLetter;
+                    // Empty when a rescan in between has found no drive.
+                    string driveInfo = allJDGs.Count > 0 ? allJDGs[0].driveLetter : string.Empty;
                     IntPtr pDisk = IntPtr.Zero;
-                    int result = 0;
+                    // Stays -1 when there is no drive letter or the disk fails to open, so both cases
+                    // report failure.
+                    int result = -1;
                     ProgWrapper.Visibility = Visibility.Visible;
                     StartFormatBtn.Style = (Style)FindResource("TsDisabledButtonStyle");
                     btnEnabled = false;
@@ -285,14 +297,12 @@ namespace JetDriveToolbox
                     // blocking work begins.
                     Common.Wait(100);
 
-                    // Leaving here keeps the button disabled and the list unclickable, because
-                    // PostFormatProc is never called.
+                    // The failure dialog runs PostFormatProc, which undoes the locks set above.
                     if (driveInfo.Length == 0)
                     {
+                        ShowFinalDialog(result);
                         return;
                     }
-                    // If the disk cannot be reopened no final dialog appears, and the UI stays
-                    // locked in the same way.
                     if (SMIFormatDLL.OpenDisk(driveInfo.ToCharArray()[0], ref pDisk) == 0)
                     {
                         ChangeProgressBar(10, 500);
@@ -309,8 +319,8 @@ namespace JetDriveToolbox
                                 result = SMIFormatDLL.exFAT(pDisk, label);
                             }
                         }, TaskCreationOptions.LongRunning | TaskCreationOptions.PreferFairness);
-                        ShowFinalDialog(result);
                     }
+                    ShowFinalDialog(result);
                 }
             , null, "", "", false);
         }

@@ -19,13 +19,13 @@ namespace JetDriveToolbox
         bool isInit = false;
         public void Initialize()
         {
-            // The component tree and its placement in the dialog host are set up only once; the
-            // version text is refreshed on every call.
+            // The component tree is set up only once; its placement in the shared dialog host and
+            // the version text are renewed on every call.
             if (!isInit) {
                 this.InitializeComponent();
-                mainWindow.dialogContentControl.Content = InfoGrid;
             }
             isInit = true;
+            mainWindow.dialogContentControl.Content = InfoGrid;
 
             // Reads the product version from the file resource of the running assembly, not the
             // assembly version.

@@ -39,10 +39,10 @@ namespace JetDriveToolbox
             // report failure.
             int result = -1;
 
-            // The disk calls run off the UI thread, after the dialog has already closed.
+            // Read on the UI thread; the disk calls run off it, after the dialog has already closed.
+            string passwd = LockPasswdField.Password;
             await Task.Run(() =>
             {
-                string passwd = LockPasswdField.Password;
                 IntPtr hDev = IntPtr.Zero;
 
                 if (letter.Length == 0)
