@@ -30,7 +30,7 @@ namespace JetDriveToolbox
             // Reads the product version from the file resource of the running assembly, not the
             // assembly version.
             string version = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).ProductVersion;
-            @VersionMsg.Text = string.Format("{0}: V{1}",Common.GetTranslate("version"), version);
+            VersionMsg.Text = string.Format("{0}: V{1}",Common.GetTranslate("version"), version);
         }
 
         public void OpenDialog()
