@@ -49,19 +49,19 @@ namespace JetDriveToolbox
             // Types outside 0 to 3 set no icon or default title here.
             switch (type)
             {
-                case 0:
+                case (int)CntType.Acknowledge:
                     TypeImg.Source = new BitmapImage(new Uri(string.Format(imgSrcTemplate, "success"), UriKind.Relative));
                     Title.Text = "Success";
                     break;
-                case 1:
+                case (int)CntType.Error:
                     TypeImg.Source = new BitmapImage(new Uri(string.Format(imgSrcTemplate, "fail"), UriKind.Relative));
                     Title.Text = "Failure";
                     break;
-                case 2:
+                case (int)CntType.Confirm:
                     TypeImg.Source = new BitmapImage(new Uri(string.Format(imgSrcTemplate, "info"), UriKind.Relative));
                     Title.Text = "Information";
                     break;
-                case 3:
+                case (int)CntType.Exclamation:
                     TypeImg.Source = new BitmapImage(new Uri(string.Format(imgSrcTemplate, "warning"), UriKind.Relative));
                     Title.Text = "Warning";
                     break;
