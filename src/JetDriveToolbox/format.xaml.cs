@@ -105,8 +105,7 @@ namespace JetDriveToolbox
                 {
                     // The list is rebuilt from scratch on every call; UpdateUI relies on its count
                     // being exactly the set of matching drives.
-                    DriveInfo[] di = DriveInfo.GetDrives();
-                    foreach (DriveInfo d in di)
+                    foreach (DriveInfo d in DriveInfo.GetDrives())
                     {
                         if (d.DriveType == DriveType.Removable)
                         {
@@ -283,7 +282,7 @@ namespace JetDriveToolbox
                     // Anything other than exFAT checked, including neither, formats as FAT32.
                     string format = (bool)exFAT.IsChecked ? "exFAT" : "FAT32";
                     // Empty when a rescan in between has found no drive.
-                    string driveInfo = allJDGs.Count > 0 ? allJDGs[0].driveLetter : string.Empty;
+                    string driveLetter = allJDGs.Count > 0 ? allJDGs[0].driveLetter : string.Empty;
                     IntPtr pDisk = IntPtr.Zero;
                     // Stays -1 when there is no drive letter or the disk fails to open, so both cases
                     // report failure.
@@ -298,12 +297,12 @@ namespace JetDriveToolbox
                     Common.Wait(100);
 
                     // The failure dialog runs PostFormatProc, which undoes the locks set above.
-                    if (driveInfo.Length == 0)
+                    if (driveLetter.Length == 0)
                     {
                         ShowFinalDialog(result);
                         return;
                     }
-                    if (SMIFormatDLL.OpenDisk(driveInfo.ToCharArray()[0], ref pDisk) == 0)
+                    if (SMIFormatDLL.OpenDisk(driveLetter[0], ref pDisk) == 0)
                     {
                         ChangeProgressBar(10, 500);
                         // The native format call blocks, so it runs off the UI thread while the
@@ -355,14 +354,12 @@ namespace JetDriveToolbox
         }
 
         /// <summary>
-        /// Animates Prog to pert over delay milliseconds, then waits the same time so later steps
+        /// Animates Prog to percent over delay milliseconds, then waits the same time so later steps
         /// follow the visible change, e.g. 10 over 500 ms.
         /// </summary>
-        protected void ChangeProgressBar(Int32 pert, double delay = 500)
+        protected void ChangeProgressBar(Int32 percent, double delay = 500)
         {
-            TimeSpan delayTime = TimeSpan.FromMilliseconds(delay);
-            DoubleAnimation doubleanimation = new DoubleAnimation(pert, delayTime);
-            Prog.BeginAnimation(ProgressBar.ValueProperty, doubleanimation);
+            Prog.BeginAnimation(ProgressBar.ValueProperty, new DoubleAnimation(percent, TimeSpan.FromMilliseconds(delay)));
             Common.Wait(delay);
         }
 

@@ -51,9 +51,7 @@ namespace JetDriveToolbox
                 }
 
                 // Only the first character of the letter string is passed.
-                int uRet = SMIFormatDLL.OpenDisk(letter.ToCharArray()[0], ref hDev);
-
-                if (uRet == 0)
+                if (SMIFormatDLL.OpenDisk(letter[0], ref hDev) == 0)
                 {
                     result = SMIFormatDLL.SetSecurityData(hDev, false, passwd);
                 }
